@@ -59,6 +59,7 @@ namespace ConsoleApplication1
 
                 newStream = req.GetRequestStream();
                 newStream.Write(byteArray, 0, byteArray.Length);
+                newStream.Close();
 
                 response = (System.Net.HttpWebResponse)req.GetResponse();
                 newCookieContainer.Add(response.Cookies);
@@ -66,6 +67,7 @@ namespace ConsoleApplication1
 
                 objReader = new System.IO.StreamReader(response.GetResponseStream());
                 result = objReader.ReadToEnd();
+                response.Close();
 
 
                 if (Information.Err().Number != 0)
@@ -186,7 +188,7 @@ namespace ConsoleApplication1
             {
 
 
-                html = GetHTML(channel_url, "username=" + WeebUser + "&userpassword=" + WeebPass);
+                html = GetHTML(channel_url, "username=" + WebUtility.UrlEncode(WeebUser) + "&userpassword=" + WebUtility.UrlEncode(WeebPass));
                 a = html.IndexOf("flashvars=\"&cid=") + 17;
                 html = Strings.Mid(html, a, 50);
                 a = html.IndexOf('"');
@@ -225,7 +227,7 @@ namespace ConsoleApplication1
             {
                 string url = "http://weeb.tv/api/setPlayer";
 
-                pParam = GetHTML(url, "username=" + WeebUser + "&userpassword=" + WeebPass + "&cid=" + cid + "&watchTime=0&firstConnect=1&ip=NaN");
+                pParam = GetHTML(url, "username=" + WebUtility.UrlEncode(WeebUser) + "&userpassword=" + WebUtility.UrlEncode(WeebPass) + "&cid=" + cid + "&watchTime=0&firstConnect=1&ip=NaN");
                 pParam = pParam.Replace("%3A", ":");
                 pParam = pParam.Replace("%2F", "/");
                 if (debugg == 1)
