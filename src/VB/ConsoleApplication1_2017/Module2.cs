@@ -330,7 +330,7 @@ namespace ConsoleApplication1
                 }
                 else
                 {
-                    sQuality = Conversions.ToString(0);
+                    sQuality = "0";
                 }
 
                 if (Conversions.ToDouble(sQuality) == 0)
